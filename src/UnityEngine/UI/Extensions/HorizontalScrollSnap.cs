@@ -309,7 +309,7 @@ namespace UnityEngine.UI.Extensions
 
             if (!_pointerDown)
             {
-                if (_scroll_rect.velocity.x > .01 || _scroll_rect.velocity.x < .01)
+                if (_scroll_rect.velocity.x > .01 || _scroll_rect.velocity.x < -.01)
                 {
                     // Together the two calls hold for almost any speed inside plus or minus
                     // SwipeVelocityThreshold.
