@@ -24,7 +24,6 @@ namespace UnityEngine
             Screen.SetResolution(1920, 1080, true);
             Input.mousePosition = Vector3.zero;
             Input.down = Input.up = false;
-            Time.time = 0;
         }
 
         /// <summary>Loads the first scene of the scene list.</summary>

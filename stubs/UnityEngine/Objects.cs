@@ -312,7 +312,6 @@ namespace UnityEngine
         internal static void Frame(float deltaTime, Action input = null)
         {
             Time.deltaTime = deltaTime;
-            Time.time += deltaTime;
             inFrame = true;
             foreach (var b in Live())
                 if (!b.started && !b.destroyed) { b.started = true; Send(b, "Start"); }

@@ -11,7 +11,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
     }
 
     public static class Input
@@ -93,7 +92,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5;
         public float nearClipPlane { get; set; } = 0.3f;
         public float aspect => Screen.width / (float)Screen.height;
@@ -121,7 +119,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Transform transform;
-        public BoxCollider2D collider;
     }
 
     public static class Physics2D
@@ -132,7 +129,7 @@ namespace UnityEngine
             .Select(o => o.GetComponent<BoxCollider2D>())
             .Where(c => c != null && c.enabled && Holds(c, origin))
             .OrderBy(c => c.transform.position.z)
-            .Select(c => new RaycastHit2D { transform = c.transform, collider = c }).ToArray();
+            .Select(c => new RaycastHit2D { transform = c.transform }).ToArray();
 
         static bool Holds(BoxCollider2D c, Vector2 point)
         {
