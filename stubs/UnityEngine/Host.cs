@@ -120,7 +120,7 @@ namespace UnityEngine
                         output.WriteLine("buttons: " + string.Join(", ", Buttons().Select(b => b.name)));
                         break;
                     case "show":
-                        var go = Engine.objects.FirstOrDefault(o => o.name == arg && o.activeInHierarchy) ?? Engine.objects.FirstOrDefault(o => o.name == arg);
+                        var go = GameObject.Find(arg) ?? Engine.objects.FirstOrDefault(o => o.name == arg);
                         output.WriteLine(go == null ? "no object: " + arg : Describe(go));
                         break;
                     default: output.WriteLine("commands: tap NAME, press X Y, move X Y, release, swipe DX, wait SECONDS, show NAME, show"); break;

@@ -299,9 +299,8 @@ namespace UnityEngine
             int first = objects.Count;
             try { build(); }
             finally { building = false; }
-            foreach (var go in objects.Skip(first).ToList())
-                foreach (var b in go.components.OfType<MonoBehaviour>().ToList())
-                    if (!b.awoken && go.activeInHierarchy) Wake(b);
+            foreach (var root in objects.Skip(first).Where(o => o.transform.parent == null).ToList())
+                if (root.activeSelf) Activate(root);
             Event("scene loaded: " + name);
         }
 
