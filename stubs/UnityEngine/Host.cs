@@ -105,6 +105,7 @@ namespace UnityEngine
                 string arg = words.Length > 1 ? words[1].Trim() : "";
                 float[] n = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)
                     .Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : float.NaN).ToArray();
+                if (n.Any(float.IsNaN)) n = new float[0];
                 switch (words[0])
                 {
                     case "tap": if (!Tap(arg)) output.WriteLine("no button to tap: " + arg); break;
