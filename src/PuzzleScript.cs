@@ -401,11 +401,11 @@ public class PuzzleScript : MonoBehaviour
                 _pieces[x].transform.GetChild(0).transform.rotation = Quaternion.Euler(180, 0, 0);
                 _pieces[x].transform.GetChild(0).transform.localScale = new Vector3(_fScaleX, _fScaleY, 1);
 
-                _height += _fTileH;
+                _height += _fTileH * 2;
 
-                _clippingY -= _fTileH;
+                _clippingY -= _fTileH * 2;
 
-                _vecClippingPos.y -= _fTileSpriteH / 2;
+                _vecClippingPos.y -= _fTileSpriteH;
             }
             else if (iTileSet[x] == 8)
             {

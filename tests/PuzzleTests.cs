@@ -73,6 +73,13 @@ public class PuzzleTests : Play
             });
             Assert.Equal(mode.count / mode.perColumn, pieces.Select(p => System.Math.Round(p.transform.position.x, 2)).Distinct().Count());
             Assert.Equal(mode.count, pieces.Select(p => p.transform.position.z).Distinct().Count());
+            if (mode.count > 6)
+            {
+                // The top-right corner, like piece 1, has its tab at the bottom: the same crop rows.
+                (float, float, float) crop(int i) => (pieces[i].transform.GetChild(1).GetComponent<SpriteRenderer>().sprite.rect.y,
+                    pieces[i].transform.GetChild(1).GetComponent<SpriteRenderer>().sprite.rect.height, pieces[i].transform.GetChild(1).localPosition.y);
+                Assert.Equal(crop(1), crop(mode.perColumn - 1));
+            }
             Tap("Button_menu");
         }
     }
