@@ -132,8 +132,11 @@ namespace UnityEngine.UI.Extensions
 
             // tmpImages is already filled here because Unity runs OnEnable, which calls
             // DistributePages, before Start.
-            GameDataManager.instance.levelImage = tmpImages[CurrentPage].gameObject.transform.GetChild(0).GetComponent<Image>().sprite;
-            GameDataManager.instance.iActualPage = CurrentPage;
+            if (GameDataManager.instance != null)
+            {
+                GameDataManager.instance.levelImage = tmpImages[CurrentPage].gameObject.transform.GetChild(0).GetComponent<Image>().sprite;
+                GameDataManager.instance.iActualPage = CurrentPage;
+            }
 
             panelDimensions = gameObject.GetComponent<RectTransform>().rect;
 
@@ -289,8 +292,11 @@ namespace UnityEngine.UI.Extensions
             // image.
             CurrentPage = GetPageforPosition(_screensContainer.localPosition);
 
-            GameDataManager.instance.levelImage = tmpImages[CurrentPage].gameObject.transform.GetChild(0).GetComponent<Image>().sprite;
-            GameDataManager.instance.iActualPage = CurrentPage;
+            if (GameDataManager.instance != null)
+            {
+                GameDataManager.instance.levelImage = tmpImages[CurrentPage].gameObject.transform.GetChild(0).GetComponent<Image>().sprite;
+                GameDataManager.instance.iActualPage = CurrentPage;
+            }
                 
 
             for (int c = 0; c < arrSize; c ++)
