@@ -366,6 +366,7 @@ public class ScreenManagerScript : MonoBehaviour
 	/// </summary>
 	public void executeParentalLock()
     {
+		if (isLock()) return; //animation is playing, return
 		string name = EventSystem.current.currentSelectedGameObject.name;
 
 		SoundManagerScript.instance.playSfxClick();
