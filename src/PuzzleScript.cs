@@ -1097,7 +1097,8 @@ public class PuzzleScript : MonoBehaviour
         {
             _fTimer = 0;
 
-            SoundManagerScript.instance.fadeIn();
+            SoundManagerScript.instance.fadeOut();
+            SoundManagerScript.instance.playSfxWin();
 
             LeanTween.move(goMainBoard, new Vector3(0, 0, 0), 1.5f).setEase(LeanTweenType.easeInOutCubic);
             LeanTween.move(gameObject, new Vector3(0, 0, 0), 1.5f).setEase(LeanTweenType.easeInOutCubic);
