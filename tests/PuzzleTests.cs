@@ -76,8 +76,12 @@ public class PuzzleTests : Play
             if (mode.count > 6)
             {
                 // The top-right corner, like piece 1, has its tab at the bottom: the same crop rows.
-                (float, float, float) crop(int i) => (pieces[i].transform.GetChild(1).GetComponent<SpriteRenderer>().sprite.rect.y,
-                    pieces[i].transform.GetChild(1).GetComponent<SpriteRenderer>().sprite.rect.height, pieces[i].transform.GetChild(1).localPosition.y);
+                (float, float, float) crop(int i)
+                {
+                    var picture = pieces[i].transform.GetChild(1);
+                    var rect = picture.GetComponent<SpriteRenderer>().sprite.rect;
+                    return (rect.y, rect.height, picture.localPosition.y);
+                }
                 Assert.Equal(crop(1), crop(mode.perColumn - 1));
             }
             Tap("Button_menu");
