@@ -148,8 +148,8 @@ namespace UnityEngine.UI.Extensions
             iPageWidth2 = iPageWidth / 2f;
             fRealMiddlePosY = Mathf.Abs(tableShadows.transform.localPosition.y) + Mathf.Abs(transform.localPosition.y);
            
-            fTextureHeight = ((Texture)tmpImages[0].gameObject.transform.GetChild(0).GetComponent<Image>().sprite.texture).height + 40;
-            fShadowTextureH = ((Texture)tableShadows.transform.GetChild(0).GetComponent<Image>().mainTexture).height;
+            fTextureHeight = tmpImages[0].gameObject.transform.GetChild(0).GetComponent<Image>().sprite.texture.height + 40;
+            fShadowTextureH = tableShadows.transform.GetChild(0).GetComponent<Image>().mainTexture.height;
 
             _iLastPage = CurrentPage;
 
@@ -308,7 +308,7 @@ namespace UnityEngine.UI.Extensions
 
                 // Drops the shadow by half the scaled page height; canvas scale converts local
                 // pixels to world units, e.g. (400 + 180) * 0.8 / 2 * 1 = 232.
-                textPos.y -= (((Texture)tmpImages[c].gameObject.transform.GetChild(0).GetComponent<Image>().sprite.texture).height + 180) * tmpImages[c].transform.localScale.y / 2f * canvas.transform.localScale.y;
+                textPos.y -= (tmpImages[c].gameObject.transform.GetChild(0).GetComponent<Image>().sprite.texture.height + 180) * tmpImages[c].transform.localScale.y / 2f * canvas.transform.localScale.y;
                 tableShadows.transform.GetChild(c).GetComponent<Image>().transform.position = textPos;
 			}
 			
