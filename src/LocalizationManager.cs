@@ -129,8 +129,8 @@ public class LocalizationManager
             AndroidJavaObject obj_Locale = cls_Locale.CallStatic<AndroidJavaObject>("getDefault");
             // The display name is requested in the US locale so it comes back in English, e.g.
             // "German", which is what Enum.Parse below expects.
-            AndroidJavaObject obj_JapaneseLocale = cls_Locale.GetStatic<AndroidJavaObject>("US");
-            systemLanguageString = obj_Locale.Call<string>("getDisplayLanguage", obj_JapaneseLocale);
+            AndroidJavaObject obj_USLocale = cls_Locale.GetStatic<AndroidJavaObject>("US");
+            systemLanguageString = obj_Locale.Call<string>("getDisplayLanguage", obj_USLocale);
         }
         catch
         {
@@ -159,11 +159,11 @@ public class LocalizationManager
         // them twice.
         localizedContent = new Dictionary<string, Dictionary<string, string>>();
         initStrings();
-        string isCurrentLanguageExist = string.Empty;
+        string languageCode = string.Empty;
         // Unsupported or unknown languages fall back to "en".
-        if (unityLanguages.TryGetValue(currentLanguage, out isCurrentLanguageExist))
+        if (unityLanguages.TryGetValue(currentLanguage, out languageCode))
         {
-            _currentLanguage = isCurrentLanguageExist;
+            _currentLanguage = languageCode;
         }
         else
         {
