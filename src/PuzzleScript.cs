@@ -955,7 +955,7 @@ public class PuzzleScript : MonoBehaviour
             
             _pieces[i].transform.position = _piecePosition;
 
-            _pieces[i].transform.localScale = new Vector3(0.4f, 0.4f, 1);
+            _pieces[i].transform.localScale = minScale;
 
             goMainBoard.transform.localScale = new Vector3(1, 1, 1);
             gameObject.transform.localScale = new Vector3(1, 1, 1);
