@@ -1216,7 +1216,7 @@ public class PuzzleScript : MonoBehaviour
                 tmpPart = new ParticleSystem.Particle[ps6.main.maxParticles];
             }
 
-            int _lvl = ps6.GetParticles(tmpPart);
+            ps6.GetParticles(tmpPart);
 
             for (int i = 0; i < ps6.particleCount; i++)
             {
