@@ -85,6 +85,7 @@ public static class LeanTween
     }
 
     static Vector3 Lerp(Vector3 from, Vector3 to, float share) => share == 1 ? to : Vector3.LerpUnclamped(from, to, share);
+    static float Lerp(float from, float to, float share) => share == 1 ? to : from + (to - from) * share;
 
     public static LTDescr move(GameObject gameObject, Vector3 to, float time) =>
         Add(gameObject, time, () => { var from = gameObject.transform.position; return e => gameObject.transform.position = Lerp(from, to, e); });
@@ -95,7 +96,7 @@ public static class LeanTween
     public static LTDescr value(GameObject gameObject, float from, float to, float time)
     {
         LTDescr tween = null;
-        return tween = Add(gameObject, time, () => e => tween.onUpdate?.Invoke(e == 1 ? to : from + (to - from) * e));
+        return tween = Add(gameObject, time, () => e => tween.onUpdate?.Invoke(Lerp(from, to, e)));
     }
 
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time) =>
@@ -105,7 +106,7 @@ public static class LeanTween
         Add(gameObject, time, () =>
         {
             var from = gameObject.transform.localScale.z;
-            return e => { var s = gameObject.transform.localScale; s.z = e == 1 ? to : from + (to - from) * e; gameObject.transform.localScale = s; };
+            return e => { var s = gameObject.transform.localScale; s.z = Lerp(from, to, e); gameObject.transform.localScale = s; };
         });
 
     /// <summary>Turns the local euler angles to the given ones.</summary>
@@ -123,7 +124,7 @@ public static class LeanTween
                 for (int i = 0; i < renderers.Count; i++)
                 {
                     var c = renderers[i].color;
-                    c.a = e == 1 ? to : from[i] + (to - from[i]) * e;
+                    c.a = Lerp(from[i], to, e);
                     renderers[i].color = c;
                 }
             };
