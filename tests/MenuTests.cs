@@ -12,9 +12,15 @@ public class MenuTests : Play
     {
         Tap(from);
         Wait(0.5f);
-        var sum = Text("Question").Split(' ');
-        string answer = (int.Parse(sum[0]) + int.Parse(sum[2])).ToString();
+        string answer = Answer();
         Tap(new[] { "b1", "b2", "b3" }.First(b => (Text(b + "_text") == answer) == right));
+    }
+
+    /// <summary>The sum that the lock's question asks for, as the answer buttons show it.</summary>
+    static string Answer()
+    {
+        var sum = Text("Question").Split(' ');
+        return (int.Parse(sum[0]) + int.Parse(sum[2])).ToString();
     }
 
     static Vector2 Anchored(string name) => ((RectTransform)Any(name).transform).anchoredPosition;
@@ -139,8 +145,7 @@ public class MenuTests : Play
             {
                 Tap("Button_quit");
                 Wait(0.5f);
-                var sum = Text("Question").Split(' ');
-                bool right = Text(button + "_text") == (int.Parse(sum[0]) + int.Parse(sum[2])).ToString();
+                bool right = Text(button + "_text") == Answer();
                 Tap(button);
                 Wait(1);
                 Assert.Equal(right, Find("ScreenQuit") != null);
